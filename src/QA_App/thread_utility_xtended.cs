@@ -3,7 +3,6 @@ using System.Net;
 using System.Threading;
 using System.Collections;
 using System.Windows.Forms;
-using PVP.Datacom.DHCPServer;
 
 namespace QA_App
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Management;
-using GalriRo.Utilities;
-using PVP.Datacom.DHCPServer.Utilities;
 
 namespace GalriRo.Commands
 {
