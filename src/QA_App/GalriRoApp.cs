@@ -128,9 +128,10 @@ namespace QA_App
                     RaiseFlashStatus(strIpAddress, "", 0, "No firmware image for this version");
                     return;
                 }
-                MemoryStream image = new MemoryStream();
-                flashParams.FWStream.CopyTo(image);
-                FirmwareHeader header = image.Length < FirmwareHeader.HEADER_LENGTH ? null : new FirmwareHeader(image.ToArray());
+                MemoryStream stream = new MemoryStream();
+                flashParams.FWStream.CopyTo(stream);
+                byte[] image = stream.ToArray();
+                FirmwareHeader header = image.Length < FirmwareHeader.HEADER_LENGTH ? null : new FirmwareHeader(image);
                 if (header == null || !header.Valid_Image || FirmwareHeader.HEADER_LENGTH + header.Length > image.Length)
                 {
                     RaiseFlashStatus(strIpAddress, "", 0, "Invalid firmware image");
@@ -147,7 +148,7 @@ namespace QA_App
                 // The header and the program, padded with zeros to whole blocks.
                 int nBlocks = (FirmwareHeader.HEADER_LENGTH + header.Length + FLASH_BLOCK_BYTES - 1) / FLASH_BLOCK_BYTES;
                 byte[] blocks = new byte[nBlocks * FLASH_BLOCK_BYTES];
-                Array.Copy(image.ToArray(), blocks, FirmwareHeader.HEADER_LENGTH + header.Length);
+                Array.Copy(image, blocks, FirmwareHeader.HEADER_LENGTH + header.Length);
                 for (int nBlock = 0; nBlock < nBlocks; nBlock++)
                 {
                     List<ushort> command = new List<ushort> { FLASH_BLOCK_CMD, (ushort)nBlock };
