@@ -77,6 +77,22 @@ namespace QA.Tests
         }
 
         [Fact]
+        public void ProxyAndNtpCommandsSayTheyAreSentAsBytes()
+        {
+            ProxyModel proxy = new ProxyModel();
+            NtpModel ntp = new NtpModel();
+            ICommCommand[] commands =
+            {
+                new GetProxyHostCommand(proxy), new GetProxyPortCommand(proxy), new GetProxyTypeCommand(proxy),
+                new GetProxyUserCommand(proxy), new SetProxyPortCommand(proxy), new SetProxyUserCommand(proxy),
+                new SetProxyPasswordCommand(proxy), new GetNTPServer1Command(ntp), new GetNTPServer2Command(ntp),
+                new GetNTPSourceCommand(ntp), new SetNTPServer2Command(ntp), new SetNTPSourceCommand(ntp)
+            };
+            Assert.All(commands, command => Assert.True(command.HasByteCommand));
+            Assert.False(((ICommCommand)new ACVoltageTripPoints()).HasByteCommand);
+        }
+
+        [Fact]
         public void SetRequestsAppendTextWithANulOrTheValue()
         {
             ProxyModel proxy = new ProxyModel { ProxyPort = 8080, User = "ops", Password = "pw" };
@@ -101,6 +117,11 @@ namespace QA.Tests
             Assert.True(new GetProxyTypeCommand(proxy).ProcessCommand(new List<ushort> { 0x0302 }));
             Assert.Equal("proxy.lan", proxy.ProxyHost);
             Assert.Equal("ops", proxy.User);
+            // A two-byte character within one word, then across two.
+            Assert.True(new GetProxyUserCommand(proxy).ProcessCommand(new List<ushort> { 0x6F5A, 0xA9C3 }));
+            Assert.Equal("Zo\u00e9", proxy.User);
+            Assert.True(new GetProxyUserCommand(proxy).ProcessCommand(new List<ushort> { 0xC36E, 0x00A9 }));
+            Assert.Equal("n\u00e9", proxy.User);
             Assert.Equal(8080, proxy.ProxyPort);
             Assert.Equal(3, proxy.ProxyType);
 

@@ -61,7 +61,7 @@ namespace GalriRo.Commands
             return commandBuffer;
         }
 
-        public bool HasByteCommand
+        public virtual bool HasByteCommand
         {
             get { return false; }
         }
@@ -115,16 +115,15 @@ namespace GalriRo.Commands
 
         protected string ProcessStringCommand(List<ushort> command)
         {
-            string strValue = "";
+            List<byte> bytes = new List<byte>();
             for (int i = 0; i < command.Count; i++)
             {
                 // BitConverter gives the low byte first on little-endian machines, the reverse of
-                // ConvertShort: 0x4241 yields "AB".
-                char[] chars = Encoding.UTF8.GetChars(BitConverter.GetBytes(command[i]));
-                strValue += chars[0];
-                strValue += chars[1];
+                // ConvertShort: 0x4241 yields "AB". The bytes are decoded together, so a character of
+                // several bytes may lie in one word or span two.
+                bytes.AddRange(BitConverter.GetBytes(command[i]));
             }
-            return strValue.Trim(new char[] { '\0' });
+            return Encoding.UTF8.GetString(bytes.ToArray()).Trim(new char[] { '\0' });
         }
 
         protected List<byte> EncodeCommand(int command, string commandValue)

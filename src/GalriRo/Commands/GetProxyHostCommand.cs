@@ -8,6 +8,7 @@ namespace GalriRo.Commands {
         public GetProxyHostCommand(ProxyModel model) {
             this.Model = model;
         }
+        public override bool HasByteCommand { get { return true; } }
         public override List<byte> GetByteCommand() {
             List<byte> result = new List<byte>();
             // Only the state id is sent, because a read request carries no payload.

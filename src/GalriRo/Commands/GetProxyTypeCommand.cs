@@ -22,6 +22,8 @@ namespace GalriRo.Commands
             Model = model;
         }
 
+        public override bool HasByteCommand { get { return true; } }
+
         /// <summary>
         /// Sends the bare command word, 0x91 then 0xB9, with no checksum; CommandLength is not
         /// used.

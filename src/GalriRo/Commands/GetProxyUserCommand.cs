@@ -11,6 +11,8 @@ namespace GalriRo.Commands {
             Model = model;
         }
 
+        public override bool HasByteCommand { get { return true; } }
+
         public override List<byte> GetByteCommand() {
             List<byte> buffers = new List<byte>();
 

@@ -13,6 +13,8 @@ namespace GalriRo.Commands
       Model = password;
     }
 
+    public override bool HasByteCommand { get { return true; } }
+
     public override List<byte> GetByteCommand()
     {
       // Sends the password under state 37271. The reply is never inspected.

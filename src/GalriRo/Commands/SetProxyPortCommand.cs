@@ -15,6 +15,8 @@ namespace GalriRo.Commands
         }
 
 
+        public override bool HasByteCommand { get { return true; } }
+
         /// <summary>
         /// Reads ProxyPort when the bytes are built, so changes made to the model after
         /// construction are still sent.

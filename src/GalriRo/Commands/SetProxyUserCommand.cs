@@ -14,6 +14,8 @@ namespace GalriRo.Commands
       Model = password;
     }
 
+    public override bool HasByteCommand { get { return true; } }
+
     public override List<byte> GetByteCommand()
     {
       // Sends the user under state 37270. Any reply counts as success.

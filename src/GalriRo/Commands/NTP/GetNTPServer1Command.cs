@@ -13,6 +13,8 @@ namespace GalriRo.Commands.NTP
             this.Model = model;
         }
 
+        public override bool HasByteCommand { get { return true; } }
+
         public override List<byte> GetByteCommand()
         {
             // The request carries only the command code, with no payload.

@@ -13,6 +13,8 @@ namespace GalriRo.Commands.NTP
       Model = model;
     }
 
+    public override bool HasByteCommand { get { return true; } }
+
     public override List<byte> GetByteCommand()
     {
       var bytes = new List<byte>();

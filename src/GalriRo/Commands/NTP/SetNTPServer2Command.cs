@@ -8,6 +8,7 @@ namespace GalriRo.Commands.NTP {
         public SetNTPServer2Command(NtpModel model) {
             this.Model = model;
         }
+        public override bool HasByteCommand { get { return true; } }
         public override List<byte> GetByteCommand() {
             return EncodeCommand(TCP_STATE_NTP_SERVER2, this.Model.NtpServer2);
         }

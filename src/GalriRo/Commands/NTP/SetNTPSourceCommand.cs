@@ -13,6 +13,8 @@ namespace GalriRo.Commands.NTP
       ProxyModel = model;
     }
 
+    public override bool HasByteCommand { get { return true; } }
+
     public override List<byte> GetByteCommand()
     {
       // Sends the UseNtp value under state 37280. ProcessCommand reports success for any reply.
