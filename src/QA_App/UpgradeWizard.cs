@@ -658,8 +658,7 @@ namespace QA_App
             wizard1.NextEnabled = false;
             
             lblInverterCount.Text = "Searching network, be patient...";
-            // Forces a repaint before the blocking search, since no messages are processed until
-            // Scan returns.
+            // Forces a repaint before the search starts.
             this.Refresh();
             
             SearchNetwork();
@@ -704,9 +703,8 @@ namespace QA_App
 
         private void OnInsertInverterFound(InverterInfo objInverter)
         {
-            // BeginInvoke posts the insert and returns. Scan holds the UI thread until
-            // ScanEntireNetwork returns, so a blocking Invoke from another thread could not be
-            // served until then.
+            // BeginInvoke posts the insert and returns. ScanEntireNetwork runs the posted inserts
+            // while it waits, before Scan rebuilds the list from the table, so no row is added twice.
             BeginInvoke(new InsertInverterCallback(InsertInverterFound), new object[] { objInverter });
         }
 
@@ -780,9 +778,8 @@ namespace QA_App
                 flashParams.IPAddress = lvi.SubItems[0].Text;
                 String strFwVersion = lvi.SubItems[1].Text;
                 // Keeps only the major version before the first '.', so "3.12" becomes "3". A
-                // version string without a '.' makes IndexOf return -1, and Remove then throws
-                // ArgumentOutOfRangeException.
-                strFwVersion = strFwVersion.Remove(strFwVersion.IndexOf('.'));
+                // version string without a '.' is kept whole, and matches no image below.
+                strFwVersion = strFwVersion.Split('.')[0];
                 m_doneEvents[lvi.Index] = new ManualResetEvent(false);
                 flashParams.DoneEvent = m_doneEvents[lvi.Index];
 
@@ -885,8 +882,12 @@ namespace QA_App
         /// </summary>
         private void OnAllUpdatesComplete(object waitHandles)
         {
-            // Wait for all updates to complete.
-            WaitHandle.WaitAll((WaitHandle[])waitHandles);
+            // Wait for all updates to complete. WaitAll throws on an empty array, so it is skipped
+            // when no row was chosen.
+            if (((WaitHandle[])waitHandles).Length > 0)
+            {
+                WaitHandle.WaitAll((WaitHandle[])waitHandles);
+            }
             
             // All updates are done, test the results.
             this.Invoke((MethodInvoker)delegate {
@@ -942,9 +943,10 @@ namespace QA_App
          */
         private void StartResultsUpdateThread()
         {
-            // A foreground thread, so the process stays alive until DisplayResults finishes. Each
-            // call starts a new one.
+            // A background thread, so closing the wizard ends the process even while DisplayResults
+            // still waits for a unit. Each call starts a new one.
             Thread thrResults = new Thread(new ThreadStart(DisplayResults));
+            thrResults.IsBackground = true;
             thrResults.Start();
         }
 
@@ -1013,6 +1015,10 @@ namespace QA_App
                 if (nHandles > 0)
                 {
                     WaitHandle.WaitAll(doneEvents);
+                    foreach (ManualResetEvent doneEvent in doneEvents)
+                    {
+                        doneEvent.Close();
+                    }
                 }
 
                 // Invoke throws InvalidOperationException when the window handle is gone. Here
@@ -1031,9 +1037,15 @@ namespace QA_App
                 {
                     InverterInfo inverterInfo = DE.Value as InverterInfo;
                     ListViewItem lvi = new ListViewItem(new string[] { inverterInfo.Model, inverterInfo.SerialNumber, inverterInfo.IpAddress, inverterInfo.FwVersion });
-                    this.Invoke((MethodInvoker)delegate {
-                        successView.Items.Add(lvi);
-                    });
+                    try
+                    {
+                        this.Invoke((MethodInvoker)delegate {
+                            successView.Items.Add(lvi);
+                        });
+                    }
+                    catch (System.InvalidOperationException)
+                    {
+                    }
                 }
                 try
                 {

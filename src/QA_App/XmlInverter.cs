@@ -51,7 +51,7 @@ namespace QA_App
 		{
 			// Only the scale factors and SF_From_Inv are copied. Id, Name, Serial_Head and Power
 			// keep this instance's values. The halving below tests this Id, not inv.Id, so set Id
-			// before calling Copy. Any Id of 200 or more is halved: 0.2 copied into Id 250 gives
+			// before calling Copy. Ids 200 to 299 are halved: 0.2 copied into Id 250 gives
 			// 0.1. Repeat calls don't compound, because ACVoltage is reassigned first.
 			DCVoltage = inv.DCVoltage;
 			DCCurrent = inv.DCCurrent;
@@ -66,7 +66,7 @@ namespace QA_App
 			// 200 to 299, it appears that the firmware presumes that there are two sets of
 			// identical analog data, at least as far as the AC Voltage is concerned.
 			// this results in an error of 1V, which is pretty damn significant.
-			if(Id >= 200)
+			if(Id >= 200 && Id <= 299)
 				ACVoltage /= 2;
 		}
 	}

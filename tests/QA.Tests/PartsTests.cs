@@ -24,14 +24,16 @@ namespace QA.Tests
         }
 
         [Fact]
-        public void CopyHalvesTheAcVoltageFromInverterId200()
+        public void CopyHalvesTheAcVoltageForInverterIds200To299()
         {
             XmlInverter source = new XmlInverter { ACVoltage = 0.2, DCVoltage = 0.5, SF_From_Inv = true };
             XmlInverter low = new XmlInverter { Id = 199 };
             XmlInverter high = new XmlInverter { Id = 200 };
+            XmlInverter beyond = new XmlInverter { Id = 300 };
             low.Copy(source);
             high.Copy(source);
-            Assert.Equal(new[] { 0.2, 0.1 }, new[] { low.ACVoltage, high.ACVoltage });
+            beyond.Copy(source);
+            Assert.Equal(new[] { 0.2, 0.1, 0.2 }, new[] { low.ACVoltage, high.ACVoltage, beyond.ACVoltage });
             Assert.Equal(0.5, high.DCVoltage);
             Assert.True(high.SF_From_Inv);
             Assert.Equal(200, high.Id);

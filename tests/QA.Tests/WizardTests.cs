@@ -141,5 +141,23 @@ namespace QA.Tests
             next.PerformClick();
             Assert.True(wizard.IsDisposed);
         }
+
+        [Fact]
+        public void UpdateWithNoInverterCheckedCompletesWithNothingFlashed()
+        {
+            UpgradeWizard wizard = new UpgradeWizard();
+            wizard.Show();
+            WizardButton(wizard, "Next >").PerformClick();
+            foreach (ListViewItem item in Find<ListView>(wizard, "inverterListView").Items)
+            {
+                item.Checked = false;
+            }
+            WizardButton(wizard, "Next >").PerformClick();
+            Find<Button>(wizard, "btnUpdate").PerformClick();
+            Button next = WizardButton(wizard, "Next >");
+            PumpUntil(() => next.Enabled, 10);
+            Assert.Equal("Flashing complete. 0 Successful, 0 Failed", Find<Label>(wizard, "lblFlashResults").Text);
+            wizard.Close();
+        }
     }
 }
