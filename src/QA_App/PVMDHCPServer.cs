@@ -47,7 +47,7 @@ namespace QA_App
                 Subnet.ToString(), Gateway.ToString());
         }
 
-        private void SetStaticIP(string nicName, string IpAddresses, string SubnetMask, string Gateway)
+        private void SetStaticIP(string nicName, string ipAddresses, string subnetMask, string gateway)
         {
             var wmi = new ManagementClass("Win32_NetworkAdapterConfiguration");
             var instances = wmi.GetInstances();
@@ -62,11 +62,11 @@ namespace QA_App
                         ManagementBaseObject setIP = instance.GetMethodParameters("EnableStatic");
                         ManagementBaseObject newGateway = instance.GetMethodParameters("SetGateways");
                         // Set Gateway
-                        newGateway["DefaultIPGateway"] = new string[] { Gateway };
+                        newGateway["DefaultIPGateway"] = new string[] { gateway };
                         newGateway["GatewayCostMetric"] = new int[] { 1 };
                 
-                        setIP["IPAddress"] = IpAddresses.Split(',');
-                        setIP["SubnetMask"] = new string[] { SubnetMask };
+                        setIP["IPAddress"] = ipAddresses.Split(',');
+                        setIP["SubnetMask"] = new string[] { subnetMask };
                 
                         instance.InvokeMethod("EnableStatic", setIP, null);
                         instance.InvokeMethod("SetGateways", newGateway, null);

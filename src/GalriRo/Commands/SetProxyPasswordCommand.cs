@@ -8,9 +8,9 @@ namespace GalriRo.Commands
     private const int TCP_STATE_PROXY_PASSWD = 37271;
     public ProxyModel Model { get; private set; }
 
-    public SetProxyPasswordCommand(ProxyModel password)
+    public SetProxyPasswordCommand(ProxyModel model)
     {
-      Model = password;
+      Model = model;
     }
 
     public override bool HasByteCommand { get { return true; } }

@@ -9,9 +9,9 @@ namespace GalriRo.Commands
     private const int TCP_STATE_PROXY_USER = 37270;
     public ProxyModel Model { get; private set; }
 
-    public SetProxyUserCommand(ProxyModel password)
+    public SetProxyUserCommand(ProxyModel model)
     {
-      Model = password;
+      Model = model;
     }
 
     public override bool HasByteCommand { get { return true; } }

@@ -6,11 +6,11 @@ namespace GalriRo.Commands.NTP
   internal class SetNTPSourceCommand : CommandBase
   {   
     private const int TCP_STATE_NTP_SOURCE = 37280;
-    public NtpModel ProxyModel { get; private set; }
+    public NtpModel Model { get; private set; }
     
     public SetNTPSourceCommand(NtpModel model)
     {
-      ProxyModel = model;
+      Model = model;
     }
 
     public override bool HasByteCommand { get { return true; } }
@@ -18,7 +18,7 @@ namespace GalriRo.Commands.NTP
     public override List<byte> GetByteCommand()
     {
       // Sends the UseNtp value under state 37280. ProcessCommand reports success for any reply.
-      return EncodeCommand(TCP_STATE_NTP_SOURCE, ProxyModel.UseNtp);
+      return EncodeCommand(TCP_STATE_NTP_SOURCE, Model.UseNtp);
     }
 
     public override bool ProcessCommand(List<ushort> command)
