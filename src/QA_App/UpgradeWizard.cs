@@ -682,7 +682,7 @@ namespace QA_App
         {
             m_tblFoundInverterList.Clear();
             m_tblFoundInverterList = m_objGalriRoHelper.ScanEntireNetwork();
-            return (m_tblFoundInverterList);
+            return m_tblFoundInverterList;
         }
 
         private void PopulateInverterListFromTable()
@@ -691,8 +691,7 @@ namespace QA_App
 
             foreach (DictionaryEntry DE in m_tblFoundInverterList)
             {
-                InverterInfo inverterInfo = new InverterInfo();
-                inverterInfo = DE.Value as InverterInfo;
+                InverterInfo inverterInfo = DE.Value as InverterInfo;
                 ListViewItem lvi = new ListViewItem(new string[] { inverterInfo.Model, inverterInfo.SerialNumber, inverterInfo.IpAddress, inverterInfo.FwVersion });
                 lvi.Checked = true;
                 inverterListView.Items.Add(lvi);
@@ -734,8 +733,7 @@ namespace QA_App
 
             foreach (DictionaryEntry DE in m_tblUpdateInverterList)
             {
-                InverterInfo inverterInfo = new InverterInfo();
-                inverterInfo = DE.Value as InverterInfo;
+                InverterInfo inverterInfo = DE.Value as InverterInfo;
                 // Column layout: 0 address, 1 previous version, 2 new version, 3 progress bar, 4
                 // status. Other methods read these by index.
                 ListViewItem lvi = new ListViewItem(new string[] { inverterInfo.IpAddress, inverterInfo.FwVersion, "", "", "Pending" });    
@@ -1162,8 +1160,8 @@ namespace QA_App
 
         private void linkAbout_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            AboutWizard objforAbout = new AboutWizard();
-            objforAbout.ShowDialog(this);
+            AboutWizard aboutWizard = new AboutWizard();
+            aboutWizard.ShowDialog(this);
         }
     }
 }
