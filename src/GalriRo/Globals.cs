@@ -1,5 +1,3 @@
-using System.Xml.XPath;
-
 namespace GalriRo
 {
     static class Globals

@@ -1,6 +1,4 @@
 using WinDHCP.Library;
-using System.Net.NetworkInformation;
-using System.Net;
 using System;
 using System.Management;
 
@@ -26,8 +24,8 @@ namespace QA_App
             byte[] subnet = new byte[] {255, 255, 255, 0};
             // Leases expire after one minute, so the 19-address pool frees up soon after a device
             // goes away.
-            System.TimeSpan leaseTime = System.TimeSpan.FromSeconds(60);
-            System.TimeSpan offerTimeout = System.TimeSpan.FromSeconds(30);
+            TimeSpan leaseTime = TimeSpan.FromSeconds(60);
+            TimeSpan offerTimeout = TimeSpan.FromSeconds(30);
 
             StartAddress = new InternetAddress(startAddr);
             EndAddress = new InternetAddress(endAddr);

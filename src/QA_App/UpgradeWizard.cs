@@ -1,9 +1,6 @@
 using System;
-using System.Net;
 using System.Reflection;
-using System.Drawing;
 using System.Collections;
-using System.ComponentModel;
 using System.Threading;
 using System.Windows.Forms;
 using System.Diagnostics;

@@ -1,8 +1,6 @@
 using System.IO;
-using System.Net;
 using System.Threading;
 using System.Collections;
-using System.Windows.Forms;
 
 namespace QA_App
 {
