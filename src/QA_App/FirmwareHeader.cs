@@ -41,8 +41,6 @@ namespace QA_App
 			// Read Major / Minor Version
 			Major_Version = buffer[20];
 			Minor_Version = buffer[21];
-			if(Major_Version < 0) Major_Version += 256;
-			if(Minor_Version < 0) Minor_Version += 256;
 
 
 			// Program Length
@@ -50,9 +48,7 @@ namespace QA_App
 			// Little-endian: bytes 00 10 00 00 at offsets 22–25 give 4096.
 			for(int i=0; i < 4; i++)
 			{
-				int byte_value = buffer[22+i];
-				if(byte_value < 0) byte_value += 256;
-				Length += byte_value << (8*i);
+				Length += buffer[22+i] << (8*i);
 			}
 			
 			// Settings Count
@@ -60,9 +56,7 @@ namespace QA_App
 			// Two little-endian bytes at 26–27; 05 00 gives 5.
 			for(int i=0; i<2; i++)
 			{
-				int byte_value = buffer[26+i];
-				if(byte_value < 0) byte_value += 256;
-				Settings_Count += byte_value << (8*i);
+				Settings_Count += buffer[26+i] << (8*i);
 			}
 
 		}

@@ -47,8 +47,7 @@ namespace GalriRo.Commands
 
         public void AppendChecksum(List<ushort> commandbuffer)
         {
-            ushort crc;
-            crc = CHECKSUM_SEED;
+            ushort crc = CHECKSUM_SEED;
             commandbuffer.ForEach(delegate(ushort x) { crc += x; });
             commandbuffer.Add(crc);
         }
@@ -72,10 +71,10 @@ namespace GalriRo.Commands
 
             // Without CommandLength, the first word's high byte counts the words after it: 0x508
             // sends 5 + 1 = 6 words. Extra words are dropped; a shorter or empty buffer throws.
-            int LengthofCommandbuffer = CommandLength > 0 ? 
+            int wordCount = CommandLength > 0 ? 
                 CommandLength : ((commandbuffer[0] & 0xff00) >> 8) + 1;
 
-            for (int i = 0; i < LengthofCommandbuffer; i++)
+            for (int i = 0; i < wordCount; i++)
             {
                 ConvertShort(commandbuffer[i], bytecommands);
             }
@@ -97,8 +96,7 @@ namespace GalriRo.Commands
         /// </summary>
         protected static void CreateCheckSum(List<ushort> commandBuffer)
         {
-            ushort crc;
-            crc = CHECKSUM_SEED;
+            ushort crc = CHECKSUM_SEED;
             commandBuffer.ForEach(delegate(ushort x) { crc += x; });
             commandBuffer.Add(crc);
         }
